@@ -8,7 +8,9 @@ using KPeParamBD.ServiceReference;
 
 namespace KPeParamServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono passes a FaultException's message to the client only with IncludeExceptionDetailInFaults;
+    // without a synchronization context the calls don't wait on a test runner's threads.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true, UseSynchronizationContext = false)]
     public class ServidorKPeParam : IKPeParamWCF
     {
         private string usuario;
