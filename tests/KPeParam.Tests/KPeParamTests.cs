@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using KPeParamBD;
 using Xunit;
 
 namespace KPeParamBD.Tests
@@ -42,22 +41,20 @@ namespace KPeParamBD.Tests
             object dataOut;
             string error;
             Assert.Equal(0, kpeParam.ProgramLogin(new object[] { "maria", "clave" }, out dataOut, out error));
+            Assert.Equal("maria", ((object[])dataOut)[0]);
             return kpeParam;
         }
 
         [Fact]
         public void ProgramLogin_ConectaYValidaUsuario()
         {
-            var kpeParam = new KPeParam();
-            kpeParam.Set_Appserver(direccion, "KPeParamWCF");
-            object dataOut;
-            string error;
-
-            Assert.Equal(0, kpeParam.ProgramLogin(new object[] { "maria", "clave" }, out dataOut, out error));
-            Assert.Equal("maria", ((object[])dataOut)[0]);
-            Assert.Equal(1, kpeParam.ProgramLogin(new object[] { "" }, out dataOut, out error));
-            Assert.Equal("user required", error);
-            kpeParam.Dispose();
+            using (var kpeParam = Conectado())
+            {
+                object dataOut;
+                string error;
+                Assert.Equal(1, kpeParam.ProgramLogin(new object[] { "" }, out dataOut, out error));
+                Assert.Equal("user required", error);
+            }
         }
 
         [Fact]
