@@ -12,7 +12,7 @@ namespace KPeParamServer
         public static ServiceHost Iniciar(string direccion)
         {
             var host = new ServiceHost(typeof(ServidorKPeParam), new Uri(direccion));
-            host.AddServiceEndpoint(typeof(IKPeParamWCF), new NetTcpBinding(SecurityMode.None), "KPeParamWCF");
+            host.AddServiceEndpoint(typeof(IKPeParamWCF), new NetTcpBinding(SecurityMode.Transport), "KPeParamWCF");
             host.Open();
             return host;
         }
