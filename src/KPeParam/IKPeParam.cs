@@ -7,7 +7,7 @@ namespace KPeParamBD
     [Guid("73C6D627-1D98-4B8D-805F-6E59A8E93CE8")]
     public interface IKPeParam 
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string direccion, string servicio);
 
         /// <summary>
         /// Conecta al programa

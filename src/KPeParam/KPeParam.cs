@@ -18,7 +18,7 @@ namespace KPeParamBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
@@ -28,8 +28,8 @@ namespace KPeParamBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_direccion;
+        private string g_servicio;
 
         #region IAppServer Members
 
@@ -511,11 +511,11 @@ namespace KPeParamBD
         }
         #endregion
         #region IMÉTODOS FUNCIONALES
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string direccion, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKPeParamWCF>(valueA, valueB).Channel;
+            g_direccion = direccion;
+            g_servicio = servicio;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKPeParamWCF>(direccion, servicio).Channel;
         }
         #endregion
 
