@@ -274,10 +274,8 @@ namespace KPeParamBD
             {
                 g_data_in = p_data_in;
 
-                object[] data_in = (object[])p_data_in;
-
                 object[] data_out;
-                int reg = (com.ProgramLogin(data_in, out data_out, out p_txtError));
+                int reg = com.ProgramLogin((object[])p_data_in, out data_out, out p_txtError);
 
                 p_data_out = data_out;
                 return reg;
@@ -321,7 +319,7 @@ namespace KPeParamBD
             try
             {
                 object[] pDataOUT_r;
-                int r = com.Generic((object[])pDataIN_r, out pDataOUT_r);
+                int r = com.Generic(pDataIN_r, out pDataOUT_r);
                 pDataOUT = pDataOUT_r;
                 return r;
             }
@@ -395,9 +393,8 @@ namespace KPeParamBD
         {
             try
             {
-                object[] arrPrograma = (object[])pArrPrograma;
                 object[] pDataOUT_r;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_r);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_r);
                 pDataOUT = pDataOUT_r;
             }
             catch (FaultException ex)
@@ -422,9 +419,7 @@ namespace KPeParamBD
         {
             try
             {
-                object[] pDataIN_r = (object[])pDataIN;
-                int r = com.GenerarRMT(pDataIN_r);
-                return r;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -448,8 +443,7 @@ namespace KPeParamBD
         {
             try
             {
-                object[] pDataIN_r = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN_r);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -473,10 +467,8 @@ namespace KPeParamBD
         {
             try
             {
-                object[] pDataIN_r = (object[])pDataIN;
-
                 object[] pDataOUT_r;
-                int r = com.EjecutarSQL(pDataIN_r, out pDataOUT_r, out pStError);
+                int r = com.EjecutarSQL((object[])pDataIN, out pDataOUT_r, out pStError);
                 pDataOUT = pDataOUT_r;
                 return r;
             }
@@ -488,9 +480,8 @@ namespace KPeParamBD
             {
 
                 InicializaServer();
-                object[] pDataIN_r = (object[])pDataIN;
                 object[] pDataOUT_r;
-                int r = com.EjecutarSQL(pDataIN_r, out pDataOUT_r, out pStError);
+                int r = com.EjecutarSQL((object[])pDataIN, out pDataOUT_r, out pStError);
                 pDataOUT = pDataOUT_r;
                 return r;
             }
@@ -498,9 +489,8 @@ namespace KPeParamBD
             {
 
                 InicializaServer();
-                object[] pDataIN_r = (object[])pDataIN;
                 object[] pDataOUT_r;
-                int r = com.EjecutarSQL(pDataIN_r, out pDataOUT_r, out pStError);
+                int r = com.EjecutarSQL((object[])pDataIN, out pDataOUT_r, out pStError);
                 pDataOUT = pDataOUT_r;
                 return r;
             }
