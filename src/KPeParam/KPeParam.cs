@@ -500,7 +500,7 @@ namespace KPeParamBD
             }
         }
         #endregion
-        #region IMÉTODOS FUNCIONALES
+        #region MÉTODOS FUNCIONALES
         public void Set_Appserver(string direccion, string servicio)
         {
             g_direccion = direccion;
